@@ -1,0 +1,34 @@
+using System;
+using System.Web;
+using System.Web.UI.WebControls;
+using System.Web.UI.HtmlControls;
+using System.Security;
+using System.Security.Permissions;
+using Microsoft.SharePoint;
+using Microsoft.SharePoint.Utilities;
+using Microsoft.SharePoint.Workflow;
+using Microsoft.SharePoint.WebControls;
+using Microsoft.SharePoint.WebPartPages;
+using System.Web.UI;
+using Microsoft.SharePoint.Client;
+using Microsoft.SharePoint.Administration;
+
+using System.Xml.Serialization;
+using Microsoft.SharePoint.Taxonomy;
+using Microsoft.SharePoint.DocumentManagement.DocumentSets;
+using Microsoft.SharePoint.Client.DocumentManagement;
+using Microsoft.Office.DocumentManagement.DocumentSets;
+
+namespace Lorlevo.SPS2010.Features.Layouts.MeldeVik
+{
+    public class wsautorefedit : LayoutsPageBase
+    {
+        protected Microsoft.SharePoint.WebControls.ScriptLink ScriptLink22;
+        protected Microsoft.SharePoint.WebControls.ScriptLink ScriptLink1;
+        protected AutoNumEdit AutoNumEdit1;
+
+        protected void Page_Load(object sender, EventArgs e)
+        {
+        }
+    }
+}
