@@ -99,7 +99,7 @@ namespace Lorlevo.SPS2010.Features
             try
             {
 
-                string sListItemURL = listItem.Web.ServerRelativeUrl + listItem.Url;
+                string sListItemURL = listItem.Web.ServerRelativeUrl.TrimEnd('/') + "/" + listItem.Url;
 
                 lock (this)
                 {
