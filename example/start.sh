@@ -11,7 +11,8 @@ layout()
     mkdir -p "$2/bin" "$2/_layouts/MeldeVik" "$2/_controltemplates/MeldeVik"
     cp "$1/Lorlevo.SPS2010.Features.dll" "$1/Microsoft.SharePoint.dll" "$2/bin/"
     cp example/web.config example/Global.asax example/fieldpicker.aspx "$2/"
-    cp src/LorlevoAutoRef/Layouts/MeldeVik/*.aspx "$2/_layouts/MeldeVik/"
+    cp src/LorlevoAutoRef/Layouts/MeldeVik/*.aspx src/LorlevoAutoRef/Layouts/MeldeVik/*.js "$2/_layouts/MeldeVik/"
+    cp stubs/SP.UI.Dialog.js "$2/_layouts/"
     cp src/ControlTemplates/MeldeVik/*.ascx src/Source/Lorlevo.SPS2010.Features/CONTROLTEMPLATES/MeldeVik/*.ascx "$2/_controltemplates/MeldeVik/"
 }
 

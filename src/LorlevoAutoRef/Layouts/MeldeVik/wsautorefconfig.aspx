@@ -3,6 +3,8 @@
 <html>
 <head runat="server">
     <title>Lorlevo Document ID Settings</title>
+    <script type="text/javascript" src="/_layouts/SP.UI.Dialog.js"></script>
+    <script type="text/javascript" src="/_layouts/MeldeVik/wsautoref.js"></script>
 </head>
 <body>
     <form id="form1" runat="server">
