@@ -80,7 +80,7 @@ namespace Microsoft.SharePoint
 
         public SPListItemCollection Items
         {
-            get { return new SPListItemCollection(this, m_Items.FindAll(i => true)); }
+            get { return new SPListItemCollection(this, m_Items); }
         }
 
         public SPListItemCollection Folders
@@ -104,7 +104,7 @@ namespace Microsoft.SharePoint
     {
         readonly SPList m_oList;
 
-        internal SPListItemCollection(SPList oList, List<SPListItem> aItems) : base(aItems)
+        internal SPListItemCollection(SPList oList, IEnumerable<SPListItem> aItems) : base(aItems)
         {
             m_oList = oList;
         }

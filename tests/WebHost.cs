@@ -24,12 +24,7 @@ namespace Lorlevo.SPS2010.Features.Tests
 
         public string Get(string sPage, string sUserAgent = sc_IE)
         {
-            string[] aUrl = sPage.Split(new[] { '?' }, 2);
-            StringWriter oOut = new StringWriter();
-            Request oRequest = new Request(aUrl[0].TrimStart('/'), aUrl.Length > 1 ? aUrl[1] : "", oOut, null, sUserAgent);
-            HttpRuntime.ProcessRequest(oRequest);
-            oRequest.m_oDone.WaitOne();
-            return oOut.ToString();
+            return Process(sPage, null, sUserAgent);
         }
 
         // posts the form of sHtml back to sPage with the given name, value pairs changed
@@ -37,10 +32,14 @@ namespace Lorlevo.SPS2010.Features.Tests
         {
             Dictionary<string, string> aForm = Form(sHtml);
             for (int i = 0; i < aFields.Length; i += 2) aForm[aFields[i]] = aFields[i + 1];
+            return Process(sPage, string.Join("&", aForm.Select(p => HttpUtility.UrlEncode(p.Key) + "=" + HttpUtility.UrlEncode(p.Value))), sc_IE);
+        }
+
+        string Process(string sPage, string sBody, string sUserAgent)
+        {
             string[] aUrl = sPage.Split(new[] { '?' }, 2);
             StringWriter oOut = new StringWriter();
-            string sBody = string.Join("&", aForm.Select(p => HttpUtility.UrlEncode(p.Key) + "=" + HttpUtility.UrlEncode(p.Value)));
-            Request oRequest = new Request(aUrl[0].TrimStart('/'), aUrl.Length > 1 ? aUrl[1] : "", oOut, sBody, sc_IE);
+            Request oRequest = new Request(aUrl[0].TrimStart('/'), aUrl.Length > 1 ? aUrl[1] : "", oOut, sBody, sUserAgent);
             HttpRuntime.ProcessRequest(oRequest);
             oRequest.m_oDone.WaitOne();
             return oOut.ToString();
