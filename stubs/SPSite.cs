@@ -36,9 +36,8 @@ namespace Microsoft.SharePoint
         // the site collection that holds the absolute or server-relative URL
         public SPSite(string requestUrl)
         {
-            bool bRelative = requestUrl.StartsWith("/");
-            m_sOpenPath = bRelative ? requestUrl : Uri.UnescapeDataString(new Uri(requestUrl).AbsolutePath);
-            string sHost = bRelative ? null : new Uri(requestUrl).GetLeftPart(UriPartial.Authority);
+            m_sOpenPath = PathOf(requestUrl);
+            string sHost = requestUrl.StartsWith("/") ? null : new Uri(requestUrl).GetLeftPart(UriPartial.Authority);
             SPSite oFound = null;
             lock (s_Sites)
             {
@@ -48,19 +47,18 @@ namespace Microsoft.SharePoint
                     if (IsUnder(m_sOpenPath, oSite.ServerRelativeUrl) && (oFound == null || oSite.ServerRelativeUrl.Length > oFound.ServerRelativeUrl.Length)) oFound = oSite;
                 }
             }
-            if (oFound == null) throw new FileNotFoundException("The site " + requestUrl + " could not be found.");
-            CopyFrom(oFound);
+            CopyFrom(oFound, requestUrl);
         }
 
         public SPSite(Guid id)
         {
-            lock (s_Sites) CopyFrom(s_Sites.Find(s => s.ID == id));
+            lock (s_Sites) CopyFrom(s_Sites.Find(s => s.ID == id), id.ToString());
             m_sOpenPath = ServerRelativeUrl;
         }
 
-        void CopyFrom(SPSite oSite)
+        void CopyFrom(SPSite oSite, string sRequested)
         {
-            if (oSite == null) throw new FileNotFoundException("The site could not be found.");
+            if (oSite == null) throw new FileNotFoundException("The site " + sRequested + " could not be found.");
             ID = oSite.ID; Url = oSite.Url; ServerRelativeUrl = oSite.ServerRelativeUrl; RootWeb = oSite.RootWeb;
         }
 
@@ -85,6 +83,12 @@ namespace Microsoft.SharePoint
 
         public void Dispose()
         {
+        }
+
+        // the server-relative path of an absolute or server-relative URL
+        internal static string PathOf(string sUrl)
+        {
+            return sUrl.StartsWith("/") ? sUrl : Uri.UnescapeDataString(new Uri(sUrl).AbsolutePath);
         }
 
         internal static bool IsUnder(string sPath, string sParent)
@@ -132,7 +136,7 @@ namespace Microsoft.SharePoint
         // the list whose root folder holds the absolute or server-relative URL
         public SPList GetList(string strUrl)
         {
-            string sPath = strUrl.StartsWith("/") ? strUrl : Uri.UnescapeDataString(new Uri(strUrl).AbsolutePath);
+            string sPath = SPSite.PathOf(strUrl);
             SPList oList = Lists.Find(l => SPSite.IsUnder(sPath, l.RootFolder.ServerRelativeUrl));
             if (oList == null) throw new FileNotFoundException("The list " + strUrl + " could not be found.");
             return oList;
