@@ -51,6 +51,7 @@ namespace Lorlevo.SPS2010.Features.Tests
             oFarm.AddConfig("/projects", "SUB");
             oFarm.AddConfig("/projects/Shared Documents", "LIB");
             oFarm.AddConfig("/other", "OTHER");
+            oFarm.AddConfig("", "NONE"); // a scope left empty in the edit dialog matches nothing
 
             Assert.Equal("LIB", GetID(oFarm.oSubDocs.Items.Add("", SPFileSystemObjectType.File, "a.docx")));
             Assert.Equal("ROOT", GetID(oFarm.oRootDocs.Items.Add("", SPFileSystemObjectType.File, "b.docx")));

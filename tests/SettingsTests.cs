@@ -41,15 +41,16 @@ namespace Lorlevo.SPS2010.Features.Tests
         [Fact]
         public void EnablingSetsThisProviderAndAddsTheDefaultEntryOnce()
         {
+            oFarm.AddConfig("", "NONE"); // a scope left empty in the edit dialog
             CheckBox cbEnable = new CheckBox { Checked = true };
             Farm.Call(oConfig, "cbEnableCustomID_CheckedChanged", cbEnable, System.EventArgs.Empty);
             Farm.Call(oConfig, "cbEnableCustomID_CheckedChanged", cbEnable, System.EventArgs.Empty);
 
             Assert.IsType<LorlevoDocIDProvider>(DocumentId.GetProvider(oFarm.oSite));
             SPListItemCollection oItems = oFarm.ConfigList().Items;
-            Assert.Single(oItems);
-            Assert.Equal("{{COUNTER}}", oItems[0]["Format"]);
-            Assert.Equal(oFarm.oSite.Url + "/", oItems[0]["URL"]);
+            Assert.Equal(2, oItems.Count);
+            Assert.Equal("{{COUNTER}}", oItems[1]["Format"]);
+            Assert.Equal(oFarm.oSite.Url + "/", oItems[1]["URL"]);
 
             cbEnable.Checked = false;
             Farm.Call(oConfig, "cbEnableCustomID_CheckedChanged", cbEnable, System.EventArgs.Empty);
@@ -69,6 +70,7 @@ namespace Lorlevo.SPS2010.Features.Tests
             DocumentId.SetProvider(oFarm.oSite, new LorlevoDocIDProvider());
             oReceiver.FeatureUninstalling(oProperties);
             Assert.DoesNotContain("LorlevoDocIDProvider", DocumentId.GetProvider(oFarm.oSite).ToString());
+            oReceiver.FeatureUninstalling(new SPFeatureReceiverProperties()); // at uninstall SharePoint gives no feature instance
         }
     }
 }

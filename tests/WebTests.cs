@@ -92,7 +92,8 @@ namespace Lorlevo.SPS2010.Features.Tests
             Assert.DoesNotContain("Please select", sHtml);
             Assert.Contains("Please select a single line of text column", oHost.Post(sPage, sHtml, "ucURLBuilder$bOk", "OK"));
 
-            sHtml = oHost.Post(sPage, sHtml, "__EVENTTARGET", "ucURLBuilder$cbSite", "ucURLBuilder$cbSite", WebHost.Option(sHtml, "Projects"));
+            // the site collection is the context's, whatever the read-only box posts
+            sHtml = oHost.Post(sPage, sHtml, "__EVENTTARGET", "ucURLBuilder$cbSite", "ucURLBuilder$cbSite", WebHost.Option(sHtml, "Projects"), "ucURLBuilder$tbSiteCollection", "http://otherhost");
             sHtml = oHost.Post(sPage, sHtml, "ucURLBuilder$cbField", WebHost.Option(sHtml, "Client"), "ucURLBuilder$bOk", "OK");
             Assert.Equal("Client;Client", WebHost.Form(sHtml)["ucURLBuilder$tbUrl"]);
         }
@@ -114,6 +115,7 @@ namespace Lorlevo.SPS2010.Features.Tests
         {
             Assert.Contains("type=\"radio\" name=\"SPListFieldsPicker1$rbList\" value=\"Client\"", oHost.Get("/fieldpicker.aspx?lstUrl=/projects/Shared%20Documents"));
             Assert.Contains("Failed to retreive fields list from /projects/Nowhere", oHost.Get("/fieldpicker.aspx?lstUrl=/projects/Nowhere"));
+            Assert.Contains("Failed to retreive fields list from . Please", oHost.Get("/fieldpicker.aspx"));
         }
     }
 }

@@ -84,7 +84,8 @@ namespace Lorlevo.SPS2010.Features
                 if (lstItem["ConfigurationFor"].ToString() != "Document ID") 
                     continue;
                 string sURL = lstItem["URL"].ToString().Split(',')[0];
-                int iPos = sURL.IndexOf("/", 9);
+                int iPos = sURL.IndexOf("/", Math.Min(9, sURL.Length));
+                if (iPos < 0) continue; // no path after the host, e.g. an empty scope
                 sURL = sURL.Substring(iPos).ToLower();
                 if (sURL == sCurSiteURL)
                 {
@@ -364,7 +365,8 @@ namespace Lorlevo.SPS2010.Features
 
         private SPList CreateList()
         {
-            SPSite site = SPContext.Current.Site;
+            SPSite site = new SPSite(SPContext.Current.Site.ID); // elevated inside RunWithElevatedPrivileges
+            this.Unload += delegate { site.Dispose(); }; // the list is used until the page is done
             SPWeb wb = site.RootWeb;
             SPListCollection admLists = wb.Lists;
 
@@ -414,8 +416,6 @@ namespace Lorlevo.SPS2010.Features
             viewFields.Add("YearDigits");                
 
             defView.Update();
-
-            site.Dispose();
 
             return templateList;
         }

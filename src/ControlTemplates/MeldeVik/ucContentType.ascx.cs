@@ -122,6 +122,10 @@ namespace Lorlevo.SPS2010.Features.ControlTemplates.MeldeVik
                 catch (Exception)
                 {
                 }
+                finally
+                {
+                    subWeb.Dispose();
+                }
             }
         }
 

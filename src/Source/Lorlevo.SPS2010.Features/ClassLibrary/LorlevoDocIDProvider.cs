@@ -124,7 +124,8 @@ namespace Lorlevo.SPS2010.Features
                                 string sURL = admConfig["URL"].ToString();
                                 int n = sURL.IndexOf(',');
                                 if (n > 0) cURL = sURL.Substring(0, n).ToLower(); else cURL = sURL.ToLower();
-                                int nFind = cURL.IndexOf("/", 9);
+                                int nFind = cURL.IndexOf("/", Math.Min(9, cURL.Length));
+                                if (nFind < 0) continue; // no path after the host, e.g. an empty scope
                                 cURL = cURL.Substring(nFind);
                                 if (sListItemURL.ToLower().StartsWith(cURL))
                                 {
@@ -185,7 +186,7 @@ namespace Lorlevo.SPS2010.Features
                                 {
                                     if (listItem.File != null && listItem.File.ParentFolder != null && listItem.File.ParentFolder.Item != null && listItem.File.ParentFolder.Item.ContentTypeId.ToString().StartsWith("0x0120D520"))
                                     {
-                                        SPListItem docSetItem = listItem.File.ParentFolder.Item;
+                                        SPListItem docSetItem = site.OpenWeb(listItem.Web.ID).Lists[listItem.ParentList.ID].GetItemById(listItem.File.ParentFolder.Item.ID); // elevated
                                         docSetItem.Web.AllowUnsafeUpdates = true;
                                         if (!docSetItem.Fields.ContainsField("_ws_counter"))
                                         {

@@ -26,7 +26,7 @@ namespace Lorlevo.SPS2010.Features.Features.LorlevoIDNConfig
         public override void FeatureUninstalling(SPFeatureReceiverProperties properties)
         {
 
-            DocumentId.SetDefaultProvider((properties.Feature.Parent as SPWeb).Site);
+            if (properties.Feature != null) DocumentId.SetDefaultProvider((properties.Feature.Parent as SPWeb).Site); // no feature instance at uninstall
 
         }
 

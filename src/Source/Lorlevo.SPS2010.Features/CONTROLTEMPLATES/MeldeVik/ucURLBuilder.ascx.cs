@@ -56,7 +56,7 @@ namespace Lorlevo.SPS2010.Features.ControlTemplates.MeldeVik
             {
                 try
                 {
-                    using (SPSite site = new SPSite(tbSiteCollection.Text))
+                    using (SPSite site = new SPSite(SPContext.Current.Site.Url))
                     {
                         using (SPWeb web = site.OpenWeb(new Guid(cbSite.SelectedValue)))
                         {
@@ -90,7 +90,7 @@ namespace Lorlevo.SPS2010.Features.ControlTemplates.MeldeVik
 
             }
 
-            string sSiteURL = tbSiteCollection.Text;
+            string sSiteURL = SPContext.Current.Site.Url;
 
             SPSecurity.RunWithElevatedPrivileges(delegate ()
             {
@@ -153,6 +153,7 @@ namespace Lorlevo.SPS2010.Features.ControlTemplates.MeldeVik
                     FillSubWebs(web);
                 }
                 catch (Exception) { }
+                finally { web.Dispose(); }
             }
         }
 
@@ -162,7 +163,7 @@ namespace Lorlevo.SPS2010.Features.ControlTemplates.MeldeVik
             cbFolder.Items.Add("All");
             if (cbList.SelectedItem == null || cbList.SelectedItem.Text == "All") return;
 
-            string sSiteURL = tbSiteCollection.Text;
+            string sSiteURL = SPContext.Current.Site.Url;
 
             SPSecurity.RunWithElevatedPrivileges(delegate ()
             {

@@ -35,7 +35,7 @@ namespace Lorlevo.SPS2010.Features
         private bool FillListFields()
         {
 
-            string sURL = Page.Request.QueryString["lstUrl"].ToString();
+            string sURL = Page.Request.QueryString["lstUrl"];
 
             try
             {
