@@ -47,22 +47,15 @@ namespace Lorlevo.SPS2010.Features
 
         private void cbEnableCustomID_CheckedChanged(object sender, EventArgs e)
         {
-            DocumentIdProvider CurProvider = DocumentId.GetProvider(SPContext.Current.Site);
-
-            SPSecurity.CodeToRunElevated CheckVal = null;
-
             if ((sender as CheckBox).Checked)
             {
-                if (CheckVal == null)
-                    CheckVal = new SPSecurity.CodeToRunElevated(delegate()
-                    {
-                        CheckDefaultID();
-                    }
+                SPSecurity.RunWithElevatedPrivileges(delegate()
+                {
+                    CheckDefaultID();
+                }
                 );
 
-                SPSecurity.RunWithElevatedPrivileges(CheckVal);
-
-                DocumentId.SetProvider(SPContext.Current.Site, new Lorlevo.SPS2010.Features.LorlevoDocIDProvider());
+                DocumentId.SetProvider(SPContext.Current.Site, new LorlevoDocIDProvider());
 
                 ds = new SPDataSource();
                 FillDS();   
@@ -139,8 +132,6 @@ namespace Lorlevo.SPS2010.Features
                 else
                 {
                     this.Controls.Add(mainTable);
-                    string sSoureceURL = System.Uri.EscapeDataString(SPContext.Current.Site.Url + "/_layouts/ws_autorefconfig.aspx");
-                    string sNewURL = "wsautorefedit.aspx?ACTION=NEW&SOURCE=" + sSoureceURL;
 
                     TableRow tr = new TableRow();
                     mainTable.Rows.Add(tr);
@@ -176,7 +167,6 @@ namespace Lorlevo.SPS2010.Features
 
                     grid.AutoGenerateColumns = false;
 
-                    SPWeb wb = SPContext.Current.Web;
                     SPList adm = FillDS();
 
                     if (adm == null)

@@ -85,15 +85,12 @@ namespace Lorlevo.SPS2010.Features.ControlTemplates.MeldeVik
 
             SPSecurity.RunWithElevatedPrivileges(delegate()
             {
-                int iFlag = 0;
                 try
                 {
                     using (SPSite site = new SPSite(sSiteURL))
                     {
-                        iFlag = 1;
                         using (SPWeb wb = site.RootWeb)
                         {
-                            iFlag = 2;
                             ListItem li = new ListItem(wb.Title, wb.ID.ToString());
                             cbSite.Items.Add(li);
                             FillSubWebs(wb);

@@ -124,8 +124,6 @@ namespace Lorlevo.SPS2010.Features
 
         private void AutoNumEdit_PreRender(object sender, EventArgs e)
         {
-            System.Web.UI.ClientScriptManager cs = this.Page.ClientScript;
-            string csname1 = "autonumedit_" + this.UniqueID;
         }
 
         protected void Delete_Rec(object sender, EventArgs e)

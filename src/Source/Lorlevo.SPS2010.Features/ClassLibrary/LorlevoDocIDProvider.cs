@@ -110,7 +110,7 @@ namespace Lorlevo.SPS2010.Features
                             //get administrative library
                             try
                             {
-                                admLibrary = web.Lists["Lorlevo Document ID Config"] as SPList;
+                                admLibrary = web.Lists["Lorlevo Document ID Config"];
                             }
                             catch (Exception) { return null; }
                             if (admLibrary == null) { return null; }
@@ -308,11 +308,9 @@ namespace Lorlevo.SPS2010.Features
 
                 foreach (AdministrativeItem adm in admItems)
                 {
-                    AdministrativeItem tmpItem = adm;
+                    if (adm.GroupLength != currentGroup) continue;
 
-                    if (tmpItem.GroupLength != currentGroup) continue;
-
-                    SPListItem cfgItem = tmpItem.item;
+                    SPListItem cfgItem = adm.item;
 
                     if (cfgItem["UseFor"].ToString() == "Document Set")
                     {
@@ -343,11 +341,9 @@ namespace Lorlevo.SPS2010.Features
                    
                     foreach (AdministrativeItem adm in admItems)
                     {
-                        AdministrativeItem tmpItem = adm;
-
-                        if (tmpItem.GroupLength != currentGroup) continue;
+                        if (adm.GroupLength != currentGroup) continue;
                         
-                        SPListItem cfgItem = tmpItem.item;
+                        SPListItem cfgItem = adm.item;
 
                         if (cfgItem["UseFor"].ToString() == "Documents in Document Set")
                         {
@@ -365,11 +361,9 @@ namespace Lorlevo.SPS2010.Features
 
             foreach (AdministrativeItem adm in admItems)
             {
-                AdministrativeItem tmpItem = adm;
-
-                if (tmpItem.GroupLength != currentGroup) continue;
+                if (adm.GroupLength != currentGroup) continue;
                 
-                SPListItem cfgItem = tmpItem.item;
+                SPListItem cfgItem = adm.item;
 
                 if (cfgItem["UseFor"].ToString() == "All")
                 {

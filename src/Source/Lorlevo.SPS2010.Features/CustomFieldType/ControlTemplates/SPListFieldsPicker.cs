@@ -20,8 +20,6 @@ namespace Lorlevo.SPS2010.Features
 
         }
 
-        string m_errMsg = string.Empty;
-
 
         protected override void CreateChildControls()
         {
