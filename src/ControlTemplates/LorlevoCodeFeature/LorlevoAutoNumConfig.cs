@@ -248,8 +248,8 @@ namespace Lorlevo.SPS2010.Features
                         tr.Cells.Add(tc);
                         tc.Controls.Add(cbEnableCustomID);
 
-                        string s1 = DocumentId.GetProvider(SPContext.Current.Site).ToString();
-                        cbEnableCustomID.Checked = (s1.Contains("LorlevoDocIDProvider"));
+                        string sProvider = DocumentId.GetProvider(SPContext.Current.Site).ToString();
+                        cbEnableCustomID.Checked = (sProvider.Contains("LorlevoDocIDProvider"));
 
                         tr = new TableRow();
                         mainTable.Rows.Add(tr);
@@ -360,38 +360,38 @@ namespace Lorlevo.SPS2010.Features
             SPWeb wb = site.RootWeb;
             SPListCollection admLists = wb.Lists;
 
-            SPList templateList = wb.Lists.TryGetList("Lorlevo Document ID Config");
-            if (templateList != null)
-                return templateList;
+            SPList admList = wb.Lists.TryGetList("Lorlevo Document ID Config");
+            if (admList != null)
+                return admList;
 
 
             wb.AllowUnsafeUpdates = true;
 
             Guid guid = admLists.Add("Lorlevo Document ID Config", "Lorlevo Document ID Settings",
                 SPListTemplateType.GenericList);
-            templateList = wb.Lists[guid];
-            templateList.OnQuickLaunch = false;
-            templateList.Update();
+            admList = wb.Lists[guid];
+            admList.OnQuickLaunch = false;
+            admList.Update();
 
-            SPField f =  templateList.Fields.GetFieldByInternalName("Title");
+            SPField f =  admList.Fields.GetFieldByInternalName("Title");
             f.Title = "Format";
             f.Update();
 
-            templateList.Fields.Add("URL", SPFieldType.URL, false);                
-            templateList.Fields.Add("Counter", SPFieldType.Number, false);
-            templateList.Fields.Add("MinLength", SPFieldType.Number, false);
-            templateList.Fields.Add("Counter Reset", SPFieldType.Text, false);
-            templateList.Fields.Add("Last Reset Date", SPFieldType.DateTime, false);
-            templateList.Fields.Add("ConfigurationFor", SPFieldType.Text, false);
-            templateList.Fields.Add("UseFor", SPFieldType.Text, false);
-            templateList.Fields.Add("ContentTypeName", SPFieldType.Text, false);
-            templateList.Fields.Add("ContentTypeID", SPFieldType.Note, false);
-            templateList.Fields.Add("YearDigits", SPFieldType.Number, false);
+            admList.Fields.Add("URL", SPFieldType.URL, false);                
+            admList.Fields.Add("Counter", SPFieldType.Number, false);
+            admList.Fields.Add("MinLength", SPFieldType.Number, false);
+            admList.Fields.Add("Counter Reset", SPFieldType.Text, false);
+            admList.Fields.Add("Last Reset Date", SPFieldType.DateTime, false);
+            admList.Fields.Add("ConfigurationFor", SPFieldType.Text, false);
+            admList.Fields.Add("UseFor", SPFieldType.Text, false);
+            admList.Fields.Add("ContentTypeName", SPFieldType.Text, false);
+            admList.Fields.Add("ContentTypeID", SPFieldType.Note, false);
+            admList.Fields.Add("YearDigits", SPFieldType.Number, false);
                 
-            templateList.Update();
+            admList.Update();
             
-            templateList = wb.Lists[guid];
-            SPView defView = templateList.DefaultView;
+            admList = wb.Lists[guid];
+            SPView defView = admList.DefaultView;
 
             SPViewFieldCollection viewFields = defView.ViewFields;
             viewFields.Add("URL");
@@ -407,7 +407,7 @@ namespace Lorlevo.SPS2010.Features
 
             defView.Update();
 
-            return templateList;
+            return admList;
         }
     }
 }
