@@ -74,7 +74,7 @@ namespace Lorlevo.SPS2010.Features
 
             foreach (SPListItem lstItem in adm.Items)
             {
-                if (lstItem["ConfigurationFor"].ToString() != "Document ID") 
+                if (lstItem["ConfigurationFor"].ToString() != globfunc.sc_DocID) 
                     continue;
                 string sURL = lstItem["URL"].ToString().Split(',')[0];
                 int iPos = sURL.IndexOf("/", Math.Min(9, sURL.Length));
@@ -93,7 +93,7 @@ namespace Lorlevo.SPS2010.Features
                 SPListItem admItem = adm.Items.Add();
 
                 admItem["URL"] = sCurSiteURL;
-                admItem["ConfigurationFor"] = "Document ID";
+                admItem["ConfigurationFor"] = globfunc.sc_DocID;
                 admItem["UseFor"] = "All";
                 admItem["Format"] = "{{COUNTER}}";
                 admItem["Counter"] = 1;
@@ -360,14 +360,14 @@ namespace Lorlevo.SPS2010.Features
             SPWeb wb = site.RootWeb;
             SPListCollection admLists = wb.Lists;
 
-            SPList admList = wb.Lists.TryGetList("Lorlevo Document ID Config");
+            SPList admList = wb.Lists.TryGetList(globfunc.sConfigName);
             if (admList != null)
                 return admList;
 
 
             wb.AllowUnsafeUpdates = true;
 
-            Guid guid = admLists.Add("Lorlevo Document ID Config", "Lorlevo Document ID Settings",
+            Guid guid = admLists.Add(globfunc.sConfigName, "Lorlevo Document ID Settings",
                 SPListTemplateType.GenericList);
             admList = wb.Lists[guid];
             admList.OnQuickLaunch = false;

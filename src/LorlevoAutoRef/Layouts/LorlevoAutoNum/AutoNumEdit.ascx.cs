@@ -128,7 +128,7 @@ namespace Lorlevo.SPS2010.Features
 
         protected void Delete_Rec(object sender, EventArgs e)
         {
-            SPList oList = SPContext.Current.Web.Lists["Lorlevo Document ID Config"];
+            SPList oList = SPContext.Current.Web.Lists[globfunc.sConfigName];
             SPListItem oItem = oList.GetItemById(System.Convert.ToInt32(tbID.Value));
             oItem.Delete(); tbCloseAction.Value = "CLOSE";
         }
@@ -141,7 +141,7 @@ namespace Lorlevo.SPS2010.Features
             SPListItem oItem;
             try
             {
-                oList = SPContext.Current.Web.Lists["Lorlevo Document ID Config"];
+                oList = SPContext.Current.Web.Lists[globfunc.sConfigName];
 
                 sCounterLength = "";
                 try { sCounterLength = System.Convert.ToInt32(fCounterLength.Text.Trim()).ToString(); }
@@ -157,12 +157,12 @@ namespace Lorlevo.SPS2010.Features
                 fURL.Text = GlobalObject.decodeURI(fURL.Text);
 
                 if (rbIDN.Checked) oItem["ConfigurationFor"] = "Text Field";
-                else if (rbDocID.Checked) oItem["ConfigurationFor"] = "Document ID";
-                else oItem["ConfigurationFor"] = "Scanner Plug-in";
+                else if (rbDocID.Checked) oItem["ConfigurationFor"] = globfunc.sc_DocID;
+                else oItem["ConfigurationFor"] = globfunc.sc_Scanner;
 
                 if (rbAllItems.Checked) oItem["UseFor"] = "All";
-                else if (rbDocSet.Checked) oItem["UseFor"] = "Document Set";
-                else if (rbItemInDocSet.Checked) oItem["UseFor"] = "Documents in Document Set";
+                else if (rbDocSet.Checked) oItem["UseFor"] = globfunc.sc_DocSet;
+                else if (rbItemInDocSet.Checked) oItem["UseFor"] = globfunc.sc_InDocSet;
 
                 oItem["ContentTypeName"] = tbContentType.Text;
                 oItem["ContentTypeID"] = tbContentTypeID.Value;
@@ -253,7 +253,7 @@ namespace Lorlevo.SPS2010.Features
             else
             {
                 fError.Visible = false;
-                oList = SPContext.Current.Web.Lists["Lorlevo Document ID Config"];
+                oList = SPContext.Current.Web.Lists[globfunc.sConfigName];
 
                 if (mControlMode == SPControlMode.Edit)
                 {
@@ -391,8 +391,8 @@ namespace Lorlevo.SPS2010.Features
                         switch (sTemp)
                         {
                             case "Text Field": rbIDN.Checked = true; break;
-                            case "Document ID": rbDocID.Checked = true; break;
-                            case "Scanner Plug-in": rbScan.Checked = true; break;
+                            case globfunc.sc_DocID: rbDocID.Checked = true; break;
+                            case globfunc.sc_Scanner: rbScan.Checked = true; break;
                         }
                     }
                     else
@@ -420,8 +420,8 @@ namespace Lorlevo.SPS2010.Features
                         switch (sTemp)
                         {
                             case "All": rbAllItems.Checked = true; break;
-                            case "Document Set": rbDocSet.Checked = true; break;
-                            case "Documents in Document Set": rbItemInDocSet.Checked = true; break;
+                            case globfunc.sc_DocSet: rbDocSet.Checked = true; break;
+                            case globfunc.sc_InDocSet: rbItemInDocSet.Checked = true; break;
                         }
                     }
                     else

@@ -110,7 +110,7 @@ namespace Lorlevo.SPS2010.Features
                             //get administrative library
                             try
                             {
-                                admLibrary = web.Lists["Lorlevo Document ID Config"];
+                                admLibrary = web.Lists[globfunc.sConfigName];
                             }
                             catch (Exception) { return null; }
                             if (admLibrary == null) { return null; }
@@ -119,7 +119,7 @@ namespace Lorlevo.SPS2010.Features
                             List<AdministrativeItem> AdmItems = new List<AdministrativeItem>(1);
                             foreach (SPListItem admConfig in admLibrary.Items)
                             {
-                                if (admConfig["ConfigurationFor"] != null && admConfig["ConfigurationFor"].ToString() != "Document ID") continue;
+                                if (admConfig["ConfigurationFor"] != null && admConfig["ConfigurationFor"].ToString() != globfunc.sc_DocID) continue;
                                 string cURL = "";
                                 string sURL = admConfig["URL"].ToString();
                                 int n = sURL.IndexOf(',');
@@ -182,7 +182,7 @@ namespace Lorlevo.SPS2010.Features
                             if (result.Contains(@"{{COUNTER}}"))
                             {
                                 if (admItem["MinLength"] != null) iMinLength = Convert.ToInt32(admItem["MinLength"]);
-                                if (admItem["UseFor"].ToString() == "Documents in Document Set")
+                                if (admItem["UseFor"].ToString() == globfunc.sc_InDocSet)
                                 {
                                     if (listItem.File != null && listItem.File.ParentFolder != null && listItem.File.ParentFolder.Item != null && listItem.File.ParentFolder.Item.ContentTypeId.ToString().StartsWith("0x0120D520"))
                                     {
@@ -312,7 +312,7 @@ namespace Lorlevo.SPS2010.Features
 
                     SPListItem cfgItem = adm.item;
 
-                    if (cfgItem["UseFor"].ToString() == "Document Set")
+                    if (cfgItem["UseFor"].ToString() == globfunc.sc_DocSet)
                     {
                         string sContentType = listItem.ContentTypeId.ToString();
                         string sPContentType = "";
@@ -345,7 +345,7 @@ namespace Lorlevo.SPS2010.Features
                         
                         SPListItem cfgItem = adm.item;
 
-                        if (cfgItem["UseFor"].ToString() == "Documents in Document Set")
+                        if (cfgItem["UseFor"].ToString() == globfunc.sc_InDocSet)
                         {
                             if (sContentType == cfgItem["ContentTypeID"].ToString() || sPContentType == cfgItem["ContentTypeID"].ToString())
                             {
