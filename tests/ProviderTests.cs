@@ -4,7 +4,7 @@ using Xunit;
 
 namespace Lorlevo.SPS2010.Features.Tests
 {
-    // job 1 behind the licence check: the provider's private GetID; job 2: the licence check in front of it
+    // the provider behind the licence check (its private GetID), and the licence check in front of it
     public class ProviderTests
     {
         readonly Farm oFarm = new Farm();

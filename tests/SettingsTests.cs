@@ -6,7 +6,7 @@ using Xunit;
 
 namespace Lorlevo.SPS2010.Features.Tests
 {
-    // job 3 behind the licence check: the settings page's server logic; job 8: the feature receiver
+    // the settings page's server logic behind the licence check, and the feature receiver
     public class SettingsTests
     {
         readonly Farm oFarm = new Farm();

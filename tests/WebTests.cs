@@ -8,7 +8,7 @@ namespace Lorlevo.SPS2010.Features.Tests
         public readonly WebHost oHost = WebHost.Start();
     }
 
-    // jobs 3-7 through the pages as the example host serves them
+    // the pages and the field picker as the example host serves them
     public class WebTests : IClassFixture<WebHostFixture>
     {
         const string sc_Edit = "/_layouts/MeldeVik/wsautorefedit.aspx";
