@@ -58,8 +58,6 @@ namespace Lorlevo.SPS2010.Features
 
         public AutoNumEdit()
         {
-            this.PreRender += new EventHandler(AutoNumEdit_PreRender);
-
             controlsTable = new Table();
             controlsTable.CellPadding = 2; controlsTable.CellSpacing = 2;
             buttonsTable = new Table();
@@ -120,10 +118,6 @@ namespace Lorlevo.SPS2010.Features
             bDelete.Click += new EventHandler(Delete_Rec);
 
             bCancel = new Button(); bCancel.Text = "Cancel"; bCancel.ID = "bCancel"; bCancel.CssClass = "ms-ButtonHeightWidth";
-        }
-
-        private void AutoNumEdit_PreRender(object sender, EventArgs e)
-        {
         }
 
         protected void Delete_Rec(object sender, EventArgs e)
